@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace ColorDetector.Admob
+{
+	public class AdBanner : View
+	{
+		public string Id { get; set; }
+
+		public AdBanner()
+		{
+			BackgroundColor = Color.Transparent;
+		}
+	}
+}

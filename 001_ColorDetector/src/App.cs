@@ -1,0 +1,42 @@
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using ColorDetector.Services;
+using ColorDetector.Models;
+
+namespace ColorDetector
+{
+    public partial class App : Application
+    {
+        public App()
+        {
+            InitializeComponent();
+            DependencyService.Register<MockStatics>();
+
+            new Session();
+
+            var nav = new NavigationPage(new MainPage());
+            nav.BarBackgroundColor = Color.FromRgb(94, 100, 68);
+            nav.BarTextColor = Color.FromRgb(255, 255, 255);
+
+            if (Device.OS == TargetPlatform.iOS)
+            {
+                nav.On<Xamarin.Forms.PlatformConfiguration.iOS>().EnableTranslucentNavigationBar();
+            }
+            
+            MainPage = nav;
+        }
+
+        protected override void OnStart()
+        {
+        }
+
+        protected override void OnSleep()
+        {
+        }
+
+        protected override void OnResume()
+        {
+        }
+    }
+}

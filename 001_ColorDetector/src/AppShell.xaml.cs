@@ -1,0 +1,13 @@
+using ColorDetector.Views;
+using Xamarin.Forms;
+
+namespace ColorDetector
+{
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+            InitializeComponent();
+        }        
+    }
+}

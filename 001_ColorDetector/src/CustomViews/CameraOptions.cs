@@ -1,0 +1,11 @@
+namespace ColorDetector.CustomViews
+{
+	public enum
+	CameraOptions
+	{
+		// Rear camera.
+		Rear,
+		// Front camera.
+		Front
+	}
+}

@@ -1,0 +1,7 @@
+namespace ColorDetector.ViewModels
+{
+	public interface IPixelFunction
+	{
+		byte[] Eval(byte[] pixel);
+	}
+}

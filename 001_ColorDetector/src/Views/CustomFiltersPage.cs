@@ -1,0 +1,22 @@
+using ColorDetector.Services;
+using ColorDetector.ViewModels;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static ColorDetector.Services.PlatformService;
+
+namespace ColorDetector.Views
+{ 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomFiltersPage : ContentPage
+    {
+        private readonly CustomFiltersViewModel customFiltersViewModel;
+
+        public CustomFiltersPage()
+        {
+            InitializeComponent();
+
+            BindingContext = customFiltersViewModel = new CustomFiltersViewModel(Navigation);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using ColorDetector.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static ColorDetector.Services.PlatformService;
+
+namespace ColorDetector.Views
+{ 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FilterLabPage : ContentPage
+    {
+
+        private readonly FilterLabViewModel filterLabViewModel;
+
+        public FilterLabPage(Action<bool> action)
+        {
+            InitializeComponent();
+            BindingContext = filterLabViewModel = new FilterLabViewModel(Navigation, sKCanvasViewOriginal, sKCanvasView, action);
+        }
+
+        protected override void OnAppearing()
+        {
+            filterLabViewModel.CheckIfPremium();
+            base.OnAppearing();
+        }
+
+
+    }
+}
