@@ -6,16 +6,16 @@ using ColorDetector.Models;
 
 namespace ColorDetector
 {
-    public partial class App : Application
+    public partial class App : Xamarin.Forms.Application
     {
         public App()
         {
             InitializeComponent();
-            DependencyService.Register<MockStatics>();
+            DependencyService.Register<MockDataStore>();
 
             new Session();
 
-            var nav = new NavigationPage(new MainPage());
+            var nav = new Xamarin.Forms.NavigationPage(new AppShell());
             nav.BarBackgroundColor = Color.FromRgb(94, 100, 68);
             nav.BarTextColor = Color.FromRgb(255, 255, 255);
 

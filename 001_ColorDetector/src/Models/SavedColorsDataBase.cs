@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 
 namespace ColorDetector.Models

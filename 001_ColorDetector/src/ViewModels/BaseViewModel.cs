@@ -8,7 +8,7 @@ using Xamarin.Forms;
 
 namespace ColorDetector.ViewModels
 {
-    public class BaseViewModel : INotifyPropertyChanged
+    public partial class BaseViewModel : INotifyPropertyChanged
     {
         bool isBusy = false;
 
@@ -69,6 +69,7 @@ namespace ColorDetector.ViewModels
         }
 
         #region INotifyPropertyChanged
+        public IPhotoLibrary mediaService = DependencyService.Get<IPhotoLibrary>();
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = "")

@@ -1,6 +1,8 @@
 using System;
 using ColorDetector.Models;
 using ColorDetector.ViewModels;
+using SkiaSharp;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,7 +3,6 @@ using ColorDetector.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ColorDetector.Services.PlatformService;
 
 namespace ColorDetector.Views
 {

@@ -2,7 +2,6 @@ using System;
 using ColorDetector.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ColorDetector.Services.PlatformService;
 
 namespace ColorDetector.Views
 { 

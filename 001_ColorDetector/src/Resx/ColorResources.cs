@@ -1,0 +1,7 @@
+namespace ColorDetector.Resx
+{
+    /// <summary>Names the ColorResources.resx resources for the ResourceManager of NamedColor.</summary>
+    class ColorResources
+    {
+    }
+}

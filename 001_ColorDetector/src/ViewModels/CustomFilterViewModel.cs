@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ColorDetector.ViewModels
+{
+    public class CustomFilterViewModel : BaseViewModel
+    {
+        public CustomFilterViewModel(INavigation navigation)
+        {
+        }
+    }
+}

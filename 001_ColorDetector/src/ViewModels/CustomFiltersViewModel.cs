@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ColorDetector.ViewModels
+{
+    public class CustomFiltersViewModel : BaseViewModel
+    {
+        public CustomFiltersViewModel(INavigation navigation)
+        {
+        }
+    }
+}
