@@ -37,11 +37,15 @@ namespace AndroidHost
                 Console.WriteLine("> " + line);
                 phone.Run(line);
             }
+            Environment.Exit(0);
         }
 
         /// <summary>Finds the activity marked as main launcher and starts it.</summary>
         public void Start()
         {
+            var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Directory.CreateDirectory(Path.Combine(home, "Pictures"));
             var launcher = AppDomain.CurrentDomain.GetAssemblies().Concat(new[] { Assembly.Load("ColorDetector.Droid") })
                 .SelectMany(a => a.GetTypes())
                 .First(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);

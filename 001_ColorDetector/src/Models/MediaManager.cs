@@ -50,7 +50,7 @@ namespace ColorDetector.Models
                 SKBitmap sKBitmap;
                 using (var skStream = new SKManagedStream(file.GetStream()))
                 {
-                    sKBitmap = SKBitmap.Decode(skStream);
+                    sKBitmap = SKBitmap.Decode(skStream).Copy(SKColorType.Rgba8888);
                 }
                 file.Dispose();
                 return sKBitmap;

@@ -518,7 +518,7 @@ namespace ColorDetector.ViewModels
 
                                 using (SKMemoryStream s = new SKMemoryStream(cameraBuffer))
                                 {
-                                    capbitmap = SKBitmap.Decode(s);
+                                    capbitmap = SKBitmap.Decode(s).Copy(SKColorType.Rgba8888);
                                 }
 
                                 float rSum, gSum, bSum, countColor;

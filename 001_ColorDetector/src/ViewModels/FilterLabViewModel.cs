@@ -169,7 +169,7 @@ namespace ColorDetector.ViewModels
         {
             double H = sKCanvasView.CanvasSize.Height;
             var currentSkbit = Session.Instance.TouchManipulationBitmap.SKBitmapBackup;
-            sKBitmap = new SKBitmap((int)(H * currentSkbit.Width / currentSkbit.Height), (int)H);
+            sKBitmap = new SKBitmap((int)(H * currentSkbit.Width / currentSkbit.Height), (int)H, SKColorType.Rgba8888, SKAlphaType.Premul);
             currentSkbit.ScalePixels(sKBitmap, SKFilterQuality.None);
 
             var ptr = sKBitmap.GetPixels();
