@@ -60,7 +60,7 @@ namespace AndroidHost
         /// <summary>Runs the main loop until it is idle, then lays out and shows the current page.</summary>
         public void Settle(int idle = 400)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 2; i++)
             {
                 MainLoop.Pump(idle);
                 var page = CurrentPage;

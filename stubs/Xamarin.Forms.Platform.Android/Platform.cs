@@ -140,10 +140,10 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Invoke(Action action) => queue.Add(action);
 
-        /// <summary>Runs queued work until none has come for the given time, or for two seconds at most.</summary>
+        /// <summary>Runs queued work until none has come for the given time, or for a second at most.</summary>
         public static void Pump(int idleMilliseconds)
         {
-            var end = DateTime.UtcNow.AddSeconds(2);
+            var end = DateTime.UtcNow.AddSeconds(1);
             while (DateTime.UtcNow < end && queue.TryTake(out var action, idleMilliseconds))
             {
                 try
