@@ -215,7 +215,7 @@ namespace ColorDetector.ViewModels
             
 
             SKMatrix a = TouchBitmap.Matrix;
-            a.PostConcat(TM0);
+            a = a.PostConcat(TM0);
 
             if (a.ScaleX>=TouchBitmap.initialScaleX*0.6 && a.ScaleY>=TouchBitmap.initialScaleY*0.6)
             {
@@ -346,8 +346,8 @@ namespace ColorDetector.ViewModels
                     
                     SKMatrix m = SKMatrix.CreateIdentity();
 
-                    m.PostConcat(SKMatrix.CreateScale(scale, scale,0,0));
-                    m.PostConcat(SKMatrix.CreateTranslation(x,y));
+                    m = m.PostConcat(SKMatrix.CreateScale(scale, scale,0,0));
+                    m = m.PostConcat(SKMatrix.CreateTranslation(x,y));
                     
                     TouchBitmap.Matrix = m;
 
