@@ -14,9 +14,43 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("XamarinDocs")]
+[assembly: ExportEffect(typeof(AndroidHost.TouchScreen), "TouchEffect")]
+[assembly: ExportRenderer(typeof(CameraPreview), typeof(AndroidHost.CameraRenderer))]
+
 namespace AndroidHost
 {
-    public class Phone
+    /// <summary>The TouchEffect's platform side: raises its TouchAction with the host's touches.</summary>
+    public class TouchScreen : PlatformEffect<object, object>
+    {
+        public static readonly List<TouchScreen> Attached = new List<TouchScreen>();
+
+        protected override void OnAttached() => Attached.Add(this);
+        protected override void OnDetached() => Attached.Remove(this);
+
+        public void Touch(long id, TouchActionType type, Point point) =>
+            Element.Effects.OfType<TouchEffect>().First().OnTouchAction(Element, new TouchActionEventArgs(id, type, point, type != TouchActionType.Released));
+    }
+
+    /// <summary>The camera's renderer: gives CameraPreview its commands; the host's `frame` feeds its pictures.</summary>
+    public class CameraRenderer : ViewRenderer
+    {
+        public CameraRenderer(Android.Content.Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<View> e)
+        {
+            if (e.NewElement is CameraPreview camera)
+            {
+                camera.CameraRun = new Command(() => Console.WriteLine("[camera] running"));
+                camera.CameraStop = new Command(() => Console.WriteLine("[camera] stopped"));
+                camera.CameraClick = new Command(() => Console.WriteLine("[camera] click"));
+            }
+        }
+    }
+
+    public class Phone : IEffectControlProvider
     {
         public const double ScreenWidth = 360, ScreenHeight = 640;
 
@@ -115,19 +149,15 @@ namespace AndroidHost
                 if (!rendered.Add(element))
                     continue;
                 platformEnabled.SetValue(element, true);
-                if (element is CameraPreview camera)
-                    PlayCamera(camera);
+                element.EffectControlProvider = this;
                 var handler = Registrar.Registered.GetHandlerType(element.GetType());
                 if (handler != null && typeof(ViewRenderer).IsAssignableFrom(handler))
                     ((ViewRenderer)System.Activator.CreateInstance(handler, Activity)).SetElement((View)element);
             }
         }
 
-        static void PlayCamera(CameraPreview camera)
+        void IEffectControlProvider.RegisterEffect(Effect effect)
         {
-            camera.CameraRun = new Command(() => Console.WriteLine("[camera] running"));
-            camera.CameraStop = new Command(() => Console.WriteLine("[camera] stopped"));
-            camera.CameraClick = new Command(() => Console.WriteLine("[camera] click"));
         }
 
         public static IEnumerable<Element> Descendants(Element root)
@@ -307,11 +337,11 @@ namespace AndroidHost
         {
             var parts = arg.Split(' ');
             var type = parts[0] == "press" ? TouchActionType.Pressed : parts[0] == "move" ? TouchActionType.Moved : TouchActionType.Released;
-            var view = Visible.OfType<View>().First(v => v.Effects.OfType<TouchEffect>().Any());
+            var visible = Visible.ToList();
+            var screen = TouchScreen.Attached.First(s => visible.Contains(s.Element));
             if (type == TouchActionType.Pressed)
                 touchId++;
-            var point = new Point(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
-            view.Effects.OfType<TouchEffect>().First().OnTouchAction(view, new TouchActionEventArgs(touchId, type, point, type != TouchActionType.Released));
+            screen.Touch(touchId, type, new Point(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture)));
         }
     }
 }

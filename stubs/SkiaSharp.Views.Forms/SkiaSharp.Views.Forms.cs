@@ -37,6 +37,7 @@ namespace SkiaSharp.Views.Forms
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);
+            CanvasSize = new SKSize((int)width, (int)height);
             InvalidateSurface();
         }
 
@@ -46,7 +47,6 @@ namespace SkiaSharp.Views.Forms
             var info = new SKImageInfo((int)Width, (int)Height);
             if (info.Width <= 0 || info.Height <= 0)
                 return;
-            CanvasSize = new SKSize(info.Width, info.Height);
             using (var surface = SKSurface.Create(info))
             {
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));

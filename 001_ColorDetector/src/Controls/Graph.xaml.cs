@@ -84,8 +84,11 @@ namespace ColorDetector.Controls
 					Highest = cnt;
 					HighestValue = i;
 				}
-				Max = Math.Max(Max, i);
-				Min = Math.Min(Min, i);
+				if (cnt > 0)
+				{
+					Max = Math.Max(Max, i);
+					Min = Math.Min(Min, i);
+				}
 				Mean += (i * cnt / sum);
 			}
 		}

@@ -136,7 +136,8 @@ namespace ColorDetector.Models
             canvas.Save();
             SKMatrix abc = this.Matrix;
             canvas.Concat(ref abc);
-            canvas.DrawBitmap(sKBitmap, 0, 0);
+            if (!sKBitmap.IsEmpty)
+                canvas.DrawBitmap(sKBitmap, 0, 0);
             canvas.Restore();
             if (drawCircle & isScooped)
             {

@@ -256,9 +256,9 @@ namespace ColorDetector.ViewModels
             var cG = (float)(greenMax - greenMin) / (greenMax0 - greenMin0);
             var cB = (float)(blueMax - blueMin) / (blueMax0 - blueMin0);
 
-            var subR = (int)(redMin * cR - redMin0);
-            var subG = (int)(greenMin * cG - greenMin0);
-            var subB = (int)(blueMin * cB - blueMin0);
+            var subR = (int)(redMin - redMin0 * cR);
+            var subG = (int)(greenMin - greenMin0 * cG);
+            var subB = (int)(blueMin - blueMin0 * cB);
 
             byte* firstPixel = (byte*)ptr.ToPointer();
 
