@@ -92,7 +92,7 @@ namespace AndroidHost
         static object Activity_(Type type) => System.Activator.CreateInstance(type);
 
         /// <summary>Runs the main loop until it is idle, then lays out and shows the current page.</summary>
-        public void Settle(int idle = 400)
+        public void Settle(int idle = 150)
         {
             for (int i = 0; i < 2; i++)
             {

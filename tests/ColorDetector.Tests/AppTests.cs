@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AndroidHost;
 using ColorDetector.Models;
+using ColorDetector.Models.Touch;
 using SkiaSharp;
 using Xunit;
 
@@ -15,6 +17,10 @@ namespace ColorDetector.Tests
         static readonly string Picture = Path.Combine(Home, "redblue.png");
         static readonly object gate = new object();
         static Phone phone;
+        static string started;
+
+        /// <summary>The picture again from the gallery, with the detection radius back at 2.</summary>
+        static readonly string[] Reload = { "tab Detector", "tap Change Image", "answer Gallery", "set 1 2" };
 
         static string Do(params string[] commands)
         {
@@ -40,6 +46,7 @@ namespace ColorDetector.Tests
                         phone.Start();
                         phone.Run("picture " + Picture);
                         phone.Run("answer Gallery");
+                        started = output.ToString();
                     }
                     foreach (var command in commands)
                         phone.Run(command);
@@ -52,38 +59,113 @@ namespace ColorDetector.Tests
             }
         }
 
+        static string Do(string[] first, params string[] commands) => Do(first.Concat(commands).ToArray());
+
+        /// <summary>The hex label of the colour shown.</summary>
+        static string Hex(string look) => Regex.Matches(look, @"label (#ff[0-9a-f]{6})").Last().Groups[1].Value;
+
+        static string[] Files(string folder) =>
+            Directory.Exists(Path.Combine(Home, folder)) ? Directory.GetFiles(Path.Combine(Home, folder)) : new string[0];
+
         [Fact]
         public void StartsOnDetectorWithAdsAndAnalytics()
         {
-            var start = Do();
             var look = Do("tab Detector", "look");
             Assert.Contains("tabs: *Detector, My Colors, Picker, Texture", look);
+            Assert.Contains("[ad] app-open", started);
+            Assert.Contains("shown", started);
+            Assert.Contains("[ad] banner", started);
+            Assert.Contains("[analytics] DetectorPage", started);
         }
 
         [Fact]
         public void DetectorNamesTheColourUnderTheCentreAfterPanning()
         {
-            var look = Do("tab Detector", "touch press 100 200", "touch move 160 200", "touch release 160 200", "look");
+            var look = Do(Reload, "touch press 100 200", "touch move 160 200", "touch release 160 200", "look");
             Assert.Contains("label #ffdc143c", look);
             Assert.Contains("label Crimson", look);
             Assert.Contains("label RAL 3", look);
         }
 
         [Fact]
-        public void SavedColourIsWrittenAndListed()
+        public void DetectorRadiusAndZoomChangeTheColourAndCancelKeepsIt()
         {
-            var said = Do("tab Detector", "tap Save Color?", "answer OK");
-            Assert.Contains("is saved", said);
-            Assert.True(File.Exists(Path.Combine(Home, "Documents", "llista3.col")));
-            var look = Do("tab My Colors", "tap Saved Colors", "look", "tap Close");
-            Assert.Contains("item ", look);
+            var small = Hex(Do(Reload, "touch press 100 200", "touch move 110 200", "touch release 110 200", "set 1 40", "look"));
+            var larger = Hex(Do("tap +#2", "look"));
+            Assert.NotEqual(small, larger);
+            var zoomed = Hex(Do("tap +", "look"));
+            Assert.NotEqual(larger, zoomed);
+            var cancelled = Hex(Do("picture none", "tap Change Image", "answer Gallery", "look", "picture " + Picture));
+            Assert.Equal(zoomed, cancelled);
         }
 
         [Fact]
-        public void HtmlListShowsNamedColours()
+        public void LiveCameraFramesSetTheColour()
         {
-            var look = Do("tab My Colors", "tap Html", "look", "tap Close");
-            Assert.Contains("item Aliceblue #F0F8FF", look);
+            var green = Path.Combine(Home, "green.png");
+            using (var bitmap = new SKBitmap(50, 50))
+            {
+                bitmap.Erase(new SKColor(34, 139, 34));
+                File.WriteAllBytes(green, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            }
+            var look = Do("tab Detector", "tap Change Image", "answer Live", "frame " + green, "look");
+            Do(Reload);
+            Assert.Contains("[camera] running", look);
+            Assert.Contains("label #ff228b22", look);
+            Assert.Contains("label Forestgreen", look);
+        }
+
+        [Fact]
+        public void SavedColourIsWrittenAndListedAfterARestart()
+        {
+            var said = Do("tab Detector", "tap Save Color?", "answer OK");
+            var saved = Session.Instance.SavedColorsManagement.ColorsList[0];
+            Assert.Contains(saved.Name + " is saved.", said);
+            Assert.Equal(saved.Hex, new SavedColorsManagement().ColorsList[0].Hex);
+            var look = Do("tab My Colors", "tap Saved Colors", "look", "tap Close");
+            Assert.Contains("item " + saved.Name, look);
+        }
+
+        [Fact]
+        public void FilterLabAppliesToTheDetectorsPictureAndCancelLeavesIt()
+        {
+            var cancelled = Do(Reload, "tap ...", "answer Edit Image", "set 8 120", "tap Cancel", "tap ...", "answer Stats", "look", "back");
+            Assert.Contains("Max: 220", cancelled);
+            // Red 30..220 mapped onto 30..120: 220 → 119, 30 → 28 after the hue round trip.
+            var applied = Do("tap ...", "answer Edit Image", "set 8 120", "tap Apply", "tap ...", "answer Stats", "look", "back");
+            Do(Reload);
+            Assert.Contains("Max: 119", applied);
+            Assert.DoesNotContain("Max: 220", applied);
+        }
+
+        [Fact]
+        public void FormulaPageHasItsOwnRadiusAndGoesBack()
+        {
+            var before = Do(Reload, "tap ...", "answer Formula", "set 3 30", "look");
+            var after = Do("tap +#2", "look");
+            Assert.Contains("[page] FormulaPage", after);
+            Assert.NotEqual(Regex.Match(before, @"label C\(R\): \S+").Value, Regex.Match(after, @"label C\(R\): \S+").Value);
+            Assert.Contains("[page] ColorDetectorPage", Do("tap Back", "look"));
+        }
+
+        [Fact]
+        public void StatsPageCountsThePicture()
+        {
+            var look = Do(Reload, "tap ...", "answer Stats", "look", "back");
+            Assert.Contains("Mean: 125.0\n  label Max: 220\n  label Min: 30", look);
+            Assert.Contains("Mean: 82.0\n  label Max: 144\n  label Min: 20", look);
+            Assert.Contains("Mean: 157.5\n  label Max: 255\n  label Min: 60", look);
+        }
+
+        [Fact]
+        public void MoreMenuSavesTheImageAndSetsTheWallpaper()
+        {
+            var before = Files(Path.Combine("Pictures", "RGBColorDetector")).Length;
+            var said = Do("tab Detector", "tap ...", "answer Save Image?", "answer OK", "tap ...", "answer Set Wallpaper?", "answer OK");
+            Assert.Contains("Image Saved.", said);
+            Assert.Contains("Wallpaper is set.", said);
+            Assert.Equal(before + 1, Files(Path.Combine("Pictures", "RGBColorDetector")).Length);
+            Assert.Equal(200, SKBitmap.Decode(Path.Combine(Home, "Wallpaper", "home.png")).Width);
         }
 
         [Fact]
@@ -95,11 +177,65 @@ namespace ColorDetector.Tests
         }
 
         [Fact]
-        public void WallpaperIsSetFromTheTexture()
+        public void ListsShowNamedColours()
         {
-            var said = Do("tab Texture", "tap Set Wallpaper?", "answer OK");
+            var look = Do("tab My Colors", "tap Html", "look", "tap Close", "tap RAL", "look", "tap Close",
+                "tap Flat UI", "look", "tap Close", "tap All Colors", "look", "tap Close");
+            Assert.Contains("item Aliceblue #F0F8FF", look);
+            Assert.Contains("item Green beige #CDBA88", look);
+            Assert.Contains("item Turquoise #1ABC9C", look);
+            Assert.Contains("item Black #000000", look);
+        }
+
+        [Fact]
+        public void MyColorsSavesFromAListExportsAndRemoves()
+        {
+            var saved = Do("tab My Colors", "tap Html", "tap Aqua", "tap Save Color?", "answer OK", "tap Close", "tap Saved Colors", "look");
+            Assert.Contains("Aqua is saved.", saved);
+            Assert.Contains("item Aqua #00FFFF", saved);
+            var exported = Do("tap Export", "answer CSV File");
+            Assert.Contains("[share]", exported);
+            Assert.Contains("0 , 255 , 255", File.ReadAllText(Path.Combine(Home, "Shared", "colors.csv")));
+            var removed = Do("tap Aqua", "tap Remove", "look", "tap Close");
+            Assert.DoesNotContain("item Aqua", removed);
+        }
+
+        [Fact]
+        public void PickerKeepsItsValuesInStep()
+        {
+            string look = Do("tab Picker", "look"), hex = Hex(look);
+            int Red(string text) => int.Parse(Regex.Match(text, @"label R: (\d+) /").Groups[1].Value);
+            var red = Do("tap +", "look");
+            Assert.Equal(Red(look) + 1, Red(red));
+            Assert.Equal(Red(red).ToString("x2"), Hex(red).Substring(3, 2));
+            foreach (var button in new[] { "+#4", "+#6", "+#12" })
+            {
+                var changed = Do("tap " + button, "look");
+                Assert.NotEqual(hex, Hex(changed));
+                Assert.Equal(Red(changed).ToString("x2"), Hex(changed).Substring(3, 2));
+                hex = Hex(changed);
+            }
+            var random = Do("tap Random", "look", "tap Save Color?", "answer OK");
+            Assert.NotEqual(hex, Hex(random));
+            Assert.Contains("is saved.", random);
+        }
+
+        [Fact]
+        public void TextureGridIsPaintedAndSetAsWallpaper()
+        {
+            var look = Do("tab Texture", "tap +", "tap +#2", "tap Picker", "tap Random", "tap Close", "look");
+            Assert.Contains("label Rows\n  label 4", look);
+            Assert.Contains("label Column\n  label 3", look);
+            var chosen = SKColor.Parse(Regex.Match(look, @"colour (#\w+)").Groups[1].Value);
+            var said = Do("touch press 60 60", "touch release 60 60", "tap Save Image?", "answer OK", "tap Set Wallpaper?", "answer OK");
+            Assert.Contains("Image Saved.", said);
             Assert.Contains("[wallpaper] ", said);
-            Assert.True(File.Exists(Path.Combine(Home, "Wallpaper", "home.png")));
+            using (var wallpaper = SKBitmap.Decode(Path.Combine(Home, "Wallpaper", "home.png")))
+            {
+                Assert.Equal((750, 1000), (wallpaper.Width, wallpaper.Height));
+                Assert.Equal(chosen, wallpaper.GetPixel(125, 125));
+                Assert.Equal(SKColors.White, wallpaper.GetPixel(375, 125));
+            }
         }
 
         [Fact]
@@ -111,13 +247,19 @@ namespace ColorDetector.Tests
         }
 
         [Fact]
-        public void CmykFollowsRgb()
+        public void ColourSpacesFollowEachOther()
         {
             var color = new NamedColor(new SKColor(255, 0, 0));
-            Assert.Equal(0, color.C, 3);
-            Assert.Equal(100, color.M, 3);
-            Assert.Equal(100, color.Y, 3);
-            Assert.Equal(0, color.K, 3);
+            Assert.Equal((0, 100, 100, 0), ((int)color.C, (int)color.M, (int)color.Y, (int)color.K));
+            Assert.Equal((100, 50), ((int)color.Sat, (int)color.Lum));
+            color.Hue = 120;
+            Assert.Equal("#ff00ff00", color.Hex);
+            color.Lum = 25;
+            Assert.Equal("#ff007f00", color.Hex);
+            color.K = 75;
+            Assert.Equal("#ff003f00", color.Hex);
+            color.Val = 50;
+            Assert.Equal("#ff007f00", color.Hex);
         }
     }
 }

@@ -295,7 +295,7 @@ namespace ColorDetector.ViewModels
             Session.Instance.firebaseAnalyticsService?.LogEvent("detectorSaveColor");
             Session.Instance.SavedColorsManagement.ColorsList.Insert(0, NamedColor.Clone());
             Session.Instance.SavedColorsManagement.SaveData();
-            Application.Current.MainPage.DisplayAlert("", AppResources.save_color_result, "OK");
+            Application.Current.MainPage.DisplayAlert("", string.Format(AppResources.save_color_result, NamedColor.Name), "OK");
         }
 
         public async void OpenImageSourceSelector()

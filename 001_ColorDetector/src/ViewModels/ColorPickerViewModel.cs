@@ -84,7 +84,7 @@ namespace ColorDetector.ViewModels
             Session.Instance.firebaseAnalyticsService?.LogEvent("pickerSaveColor");
             SavedColorsManagement.ColorsList.Insert(0, NamedColor.Clone());
             SavedColorsManagement.SaveData();
-            App.Current.MainPage.DisplayAlert("", AppResources.save_color_result, "OK");
+            App.Current.MainPage.DisplayAlert("", string.Format(AppResources.save_color_result, NamedColor.Name), "OK");
         }
 
         void SetRandomColor()

@@ -323,7 +323,7 @@ namespace ColorDetector.ViewModels
             if (SelectedItem != null) {
                 Session.Instance.SavedColorsManagement.ColorsList.Insert(0, SelectedItem);
                 Session.Instance.SavedColorsManagement.SaveData();
-                App.Current.MainPage.DisplayAlert("", Resx.AppResources.save_color_result, "OK");
+                App.Current.MainPage.DisplayAlert("", string.Format(Resx.AppResources.save_color_result, SelectedItem.Name), "OK");
             }
         }
 
