@@ -129,7 +129,8 @@ namespace ColorDetector.Tests
         [Fact]
         public void FilterLabAppliesToTheDetectorsPictureAndCancelLeavesIt()
         {
-            var cancelled = Do(Reload, "tap ...", "answer Edit Image", "set 8 120", "tap Cancel", "tap ...", "answer Stats", "look", "back");
+            var cancelled = Do(Reload, "tap ...", "answer Edit Image", "set 8 120", "tap Random", "look", "tap Cancel", "tap ...", "answer Stats", "look", "back");
+            Assert.DoesNotContain("Hue: 000\n  stepper 1: 0\n  slider 2: 0\n  label Saturation: 000\n  stepper 3: 0\n  slider 4: 0\n  label Brightness: 000", cancelled);
             Assert.Contains("Max: 220", cancelled);
             // Red 30..220 mapped onto 30..120: 220 → 119, 30 → 28 after the hue round trip.
             var applied = Do("tap ...", "answer Edit Image", "set 8 120", "tap Apply", "tap ...", "answer Stats", "look", "back");

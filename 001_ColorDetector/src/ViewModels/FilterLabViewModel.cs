@@ -82,6 +82,14 @@ namespace ColorDetector.ViewModels
                 }
             });
 
+            RandomCommand = new Command(() =>
+            {
+                var random = new Random();
+                Hue = random.Next(-360, 361);
+                Saturation = random.Next(-100, 101);
+                Brightness = random.Next(-100, 101);
+            });
+
             this.action = action;
             finalThread = false;
             lockneedfilter = new object();
