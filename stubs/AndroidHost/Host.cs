@@ -91,10 +91,21 @@ namespace AndroidHost
 
         static object Activity_(Type type) => System.Activator.CreateInstance(type);
 
-        /// <summary>Runs the main loop until it is idle, then lays out and shows the current page.</summary>
-        public void Settle(int idle = 150)
+        /// <summary>Pool threads at work; a command's background work (a list filled by Task.Run) is waited for, 3 s at most
+        /// (a page's own loop, as FilterLab's, works as long as the page is open).</summary>
+        static int Busy()
         {
-            for (int i = 0; i < 2; i++)
+            System.Threading.ThreadPool.GetMaxThreads(out var max, out _);
+            System.Threading.ThreadPool.GetAvailableThreads(out var free, out _);
+            return max - free;
+        }
+
+        /// <summary>Runs the main loop until it is idle and no more pool threads work than before the command,
+        /// then lays out and shows the current page.</summary>
+        public void Settle(int busy = int.MaxValue, int idle = 150)
+        {
+            var end = DateTime.UtcNow.AddSeconds(3);
+            for (int i = 0; i < 2 || Busy() > busy && DateTime.UtcNow < end; i++)
             {
                 MainLoop.Pump(idle);
                 var page = CurrentPage;
@@ -183,6 +194,7 @@ namespace AndroidHost
 
         public void Run(string line)
         {
+            var busy = Busy();
             var words = line.Trim().Split(new[] { ' ' }, 2);
             var arg = words.Length > 1 ? words[1].Trim() : "";
             try
@@ -210,7 +222,7 @@ namespace AndroidHost
             {
                 Console.WriteLine("[error] " + e.Message);
             }
-            Settle();
+            Settle(busy);
         }
 
         void Look()
