@@ -37,6 +37,8 @@ namespace ColorDetector.Droid.Admob
 
             public override void OnAdFailedToShowFullScreenContent(AdError adError)
             {
+                appOpenManager.appOpenAd = null;
+                appOpenManager.fetchAd();
             }
 
             public override void OnAdShowedFullScreenContent()
