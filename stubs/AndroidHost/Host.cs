@@ -91,9 +91,9 @@ namespace AndroidHost
 
         static object Activity_(Type type) => System.Activator.CreateInstance(type);
 
-        /// <summary>Pool threads at work; a command's background work (a list filled by Task.Run) is waited for, 3 s at most
+        /// <summary>Pool threads at work; a command's background work (as the stats scan) is waited for, 3 s at most
         /// (a page's own loop, as FilterLab's, works as long as the page is open).</summary>
-        static int Busy()
+        public static int Busy()
         {
             System.Threading.ThreadPool.GetMaxThreads(out var max, out _);
             System.Threading.ThreadPool.GetAvailableThreads(out var free, out _);
@@ -327,8 +327,9 @@ namespace AndroidHost
             var nav = Application.Current.MainPage.Navigation;
             var shell = Descendants(Application.Current.MainPage).OfType<Shell>().FirstOrDefault();
             if (shell != null && shell.Navigation.ModalStack.Count > 0)
-                shell.Navigation.PopModalAsync();
-            else if (nav.ModalStack.Count > 0)
+                nav = shell.Navigation;
+            // As Android's back key: the top modal page may handle it, else it is closed.
+            if (nav.ModalStack.Count > 0 && !nav.ModalStack.Last().SendBackButtonPressed())
                 nav.PopModalAsync();
         }
 

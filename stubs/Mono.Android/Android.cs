@@ -97,6 +97,12 @@ namespace Android.App
         public void PerformResume() => OnResume();
     }
 
+    public class Application
+    {
+        /// <summary>The main thread's context; the host's main loop sets it.</summary>
+        public static System.Threading.SynchronizationContext SynchronizationContext { get; set; }
+    }
+
     [Flags]
     public enum WallpaperManagerFlags
     {

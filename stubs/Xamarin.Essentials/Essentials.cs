@@ -39,18 +39,16 @@ namespace Xamarin.Essentials
 
     public static class Platform
     {
-        static SynchronizationContext mainThread;
-
         public static Android.App.Activity CurrentActivity { get; private set; }
 
         public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle)
         {
             CurrentActivity = activity;
-            mainThread = SynchronizationContext.Current;
         }
 
         internal static void OnMainThread(Action action)
         {
+            var mainThread = Android.App.Application.SynchronizationContext;
             if (mainThread == null)
                 action();
             else

@@ -133,7 +133,7 @@ namespace Xamarin.Forms.Platform.Android
         internal static void Install()
         {
             Thread = Thread.CurrentThread;
-            SetSynchronizationContext(new MainLoop());
+            SetSynchronizationContext(global::Android.App.Application.SynchronizationContext = new MainLoop());
         }
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));

@@ -1,10 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Text.RegularExpressions;
+using System.Threading;
 using AndroidHost;
 using ColorDetector.Models;
 using ColorDetector.Models.Touch;
+using ColorDetector.ViewModels;
 using SkiaSharp;
 using Xunit;
 
@@ -15,6 +20,7 @@ namespace ColorDetector.Tests
     {
         static readonly string Home = Path.Combine(Path.GetTempPath(), "colordetector-test-" + Guid.NewGuid().ToString("N"));
         static readonly string Picture = Path.Combine(Home, "redblue.png");
+        static readonly string Green = Path.Combine(Home, "green.png");
         static readonly object gate = new object();
         static Phone phone;
         static string started;
@@ -41,6 +47,8 @@ namespace ColorDetector.Tests
                             canvas.Clear(new SKColor(220, 20, 60));
                             canvas.DrawRect(100, 0, 100, 200, new SKPaint { Color = new SKColor(30, 144, 255) });
                             File.WriteAllBytes(Picture, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+                            bitmap.Erase(new SKColor(34, 139, 34));
+                            File.WriteAllBytes(Green, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
                         }
                         phone = new Phone();
                         phone.Start();
@@ -81,7 +89,15 @@ namespace ColorDetector.Tests
         [Fact]
         public void DetectorNamesTheColourUnderTheCentreAfterPanning()
         {
-            var look = Do(Reload, "touch press 100 200", "touch move 160 200", "touch release 160 200", "look");
+            Do(Reload);
+            var detector = (ColorDetectorViewModel)phone.CurrentPage.BindingContext;
+            var threads = new List<Thread>();
+            PropertyChangedEventHandler changed = (s, e) => threads.Add(Thread.CurrentThread);
+            detector.NamedColor.PropertyChanged += changed;
+            var look = Do("touch press 100 200", "touch move 160 200", "touch release 160 200", "look");
+            detector.NamedColor.PropertyChanged -= changed;
+            Assert.NotEmpty(threads);
+            Assert.All(threads, t => Assert.Same(Thread.CurrentThread, t));
             Assert.Contains("label #ffdc143c", look);
             Assert.Contains("label Crimson", look);
             Assert.Contains("label RAL 3", look);
@@ -102,13 +118,7 @@ namespace ColorDetector.Tests
         [Fact]
         public void LiveCameraFramesSetTheColour()
         {
-            var green = Path.Combine(Home, "green.png");
-            using (var bitmap = new SKBitmap(50, 50))
-            {
-                bitmap.Erase(new SKColor(34, 139, 34));
-                File.WriteAllBytes(green, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
-            }
-            var look = Do("tab Detector", "tap Change Image", "answer Live", "frame " + green, "look");
+            var look = Do("tab Detector", "tap Change Image", "answer Live", "frame " + Green, "look");
             Do(Reload);
             Assert.Contains("[camera] running", look);
             Assert.Contains("label #ff228b22", look);
@@ -134,19 +144,32 @@ namespace ColorDetector.Tests
             Assert.Contains("Max: 220", cancelled);
             // Red 30..220 mapped onto 30..120: 220 → 119, 30 → 28 after the hue round trip.
             var applied = Do("tap ...", "answer Edit Image", "set 8 120", "tap Apply", "tap ...", "answer Stats", "look", "back");
-            Do(Reload);
             Assert.Contains("Max: 119", applied);
             Assert.DoesNotContain("Max: 220", applied);
+            // The back key cancels: the page closes and its loop ends.
+            var busy = Phone.Busy();
+            Assert.Contains("[page] ColorDetectorPage", Do(Reload, "tap ...", "answer Edit Image", "back", "look"));
+            Assert.True(SpinWait.SpinUntil(() => Phone.Busy() <= busy, 3000));
+            // A picture of one colour keeps its colour.
+            var uniform = Do("picture " + Green, "tap Change Image", "answer Gallery", "tap ...", "answer Edit Image", "tap Apply",
+                "tap ...", "answer Stats", "look", "back", "picture " + Picture);
+            Do(Reload);
+            Assert.Contains("Max: 139", uniform);
         }
 
         [Fact]
         public void FormulaPageHasItsOwnRadiusAndGoesBack()
         {
+            var busy = Phone.Busy();
             var before = Do(Reload, "tap ...", "answer Formula", "set 3 30", "look");
             var after = Do("tap +#2", "look");
             Assert.Contains("[page] FormulaPage", after);
             Assert.NotEqual(Regex.Match(before, @"label C\(R\): \S+").Value, Regex.Match(after, @"label C\(R\): \S+").Value);
             Assert.Contains("[page] ColorDetectorPage", Do("tap Back", "look"));
+            Assert.True(SpinWait.SpinUntil(() => Phone.Busy() <= busy, 3000));
+            // The phone's back key closes it too, and its loop ends as well.
+            Assert.Contains("[page] ColorDetectorPage", Do("tap ...", "answer Formula", "back", "look"));
+            Assert.True(SpinWait.SpinUntil(() => Phone.Busy() <= busy, 3000));
         }
 
         [Fact]
@@ -180,8 +203,15 @@ namespace ColorDetector.Tests
         [Fact]
         public void ListsShowNamedColours()
         {
-            var look = Do("tab My Colors", "tap Html", "look", "tap Close", "tap RAL", "look", "tap Close",
+            Do("tab My Colors");
+            var lists = (SavedColorsViewModel)phone.CurrentPage.BindingContext;
+            var threads = new List<Thread>();
+            NotifyCollectionChangedEventHandler changed = (s, e) => threads.Add(Thread.CurrentThread);
+            lists.ColorsList.CollectionChanged += changed;
+            var look = Do("tap Html", "look", "tap Close", "tap RAL", "look", "tap Close",
                 "tap Flat UI", "look", "tap Close", "tap All Colors", "look", "tap Close");
+            lists.ColorsList.CollectionChanged -= changed;
+            Assert.All(threads, t => Assert.Same(Thread.CurrentThread, t));
             Assert.Contains("item Aliceblue #F0F8FF", look);
             Assert.Contains("item Green beige #CDBA88", look);
             Assert.Contains("item Turquoise #1ABC9C", look);
@@ -237,6 +267,20 @@ namespace ColorDetector.Tests
                 Assert.Equal(chosen, wallpaper.GetPixel(125, 125));
                 Assert.Equal(SKColors.White, wallpaper.GetPixel(375, 125));
             }
+        }
+
+        [Fact]
+        public void TwoFingersZoomAboutTheirMidpointAndPanWithoutZoom()
+        {
+            var manager = new TouchManipulationManager();
+            // The moving finger goes from 100 to 200 with the pivot at 0: twice the size, midpoint 50 → 100.
+            var pinch = manager.TwoFingerManipulate(new SKPoint(100, 0), new SKPoint(200, 0), new SKPoint(0, 0), new SKPoint(0, 0));
+            Assert.Equal(2, pinch.ScaleX);
+            Assert.Equal(new SKPoint(100, 0), pinch.MapPoint(new SKPoint(50, 0)));
+            // Both fingers 10 to the right: a pan alone.
+            var pan = manager.TwoFingerManipulate(new SKPoint(100, 0), new SKPoint(110, 0), new SKPoint(10, 0), new SKPoint(0, 0));
+            Assert.Equal(1, pan.ScaleX);
+            Assert.Equal(new SKPoint(10, 0), pan.MapPoint(new SKPoint(0, 0)));
         }
 
         [Fact]

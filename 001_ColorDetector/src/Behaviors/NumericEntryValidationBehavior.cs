@@ -20,7 +20,7 @@ namespace ColorDetector.Behaviors
             var int_result = (int)0;
             var Valid = (bool)double.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double_result);
 
-            if (!Valid && !int.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out int_result))
+            if (!Valid && args.NewTextValue != null && !int.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out int_result))
             {
                 string NumbersOnly = args.NewTextValue.Length == 0 ? "" : "1234567890.";
                 string Filtered = "";

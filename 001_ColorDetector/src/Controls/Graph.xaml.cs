@@ -114,9 +114,10 @@ namespace ColorDetector.Controls
 			for (int i = 0; i < 256; i++)
 			{
 				canvas.DrawLine(new SKPoint(i * width / 256, height),
-								new SKPoint(i * width / 255, height - (height * Values[i] / Highest)),
+								new SKPoint(i * width / 256, height - (height * Values[i] / Highest)),
 								paintLine);
 			}
+			paintLine.Dispose();
 			float markers = 30;
 			int markerBorder = (int)(info.Height * 0.2);
 			for (int i = 0; i <= markers; i++)
@@ -140,6 +141,7 @@ namespace ColorDetector.Controls
 				canvas.RotateDegrees(80, x, y);
 				canvas.DrawText(label, x,y, paintText);
 				canvas.Restore();
+				paintText.Dispose();
 			}
 
 		}

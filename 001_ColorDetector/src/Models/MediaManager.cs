@@ -48,9 +48,10 @@ namespace ColorDetector.Models
             if (file != null)
             {
                 SKBitmap sKBitmap;
-                using (var skStream = new SKManagedStream(file.GetStream()))
+                using (var skStream = new SKManagedStream(file.GetStream(), true))
+                using (var decoded = SKBitmap.Decode(skStream))
                 {
-                    sKBitmap = SKBitmap.Decode(skStream).Copy(SKColorType.Rgba8888);
+                    sKBitmap = decoded?.Copy(SKColorType.Rgba8888);
                 }
                 file.Dispose();
                 return sKBitmap;

@@ -327,7 +327,7 @@ namespace ColorDetector.Models
             }
             set
             {
-                if (Math.Round(val) != value)
+                if (Math.Round(val) != Math.Round(value))
                 {
                     val = value;
                     Color = Xamarin.Forms.Color.FromHsv(Hue / 360, Sat2 / 100f, value / 100f);

@@ -39,8 +39,8 @@ namespace ColorDetector.Models
             // Find (X, Y) for original points minus pivot points
             SKPoint[] offsetPoints = new SKPoint[2];
 
-            // Both positions of the moving finger are measured from the pivot's current position.
-            offsetPoints[0] = points[0] - pivotPoint;
+            // Each position of the moving finger is measured from the pivot's position at the same sample.
+            offsetPoints[0] = points[0] - prevPivotPoint;
             offsetPoints[1] = points[1] - pivotPoint;
             // Determine if zooming
 
@@ -52,8 +52,8 @@ namespace ColorDetector.Models
             if (!float.IsNaN(scale) && !float.IsInfinity(scale) &&
                 !float.IsNaN(scale) && !float.IsInfinity(scale))
             {
-                SKMatrix scaleMatrix = SKMatrix.CreateScale(scale, scale, 0.5f * (newPoint.X + prevPivotPoint.X),
-                                                                                    0.5f * (newPoint.Y + prevPivotPoint.Y));
+                SKMatrix scaleMatrix = SKMatrix.CreateScale(scale, scale, 0.5f * (prevPoint.X + prevPivotPoint.X),
+                                                                                    0.5f * (prevPoint.Y + prevPivotPoint.Y));
                 touchMatrix = touchMatrix.PostConcat(scaleMatrix);
 
             }

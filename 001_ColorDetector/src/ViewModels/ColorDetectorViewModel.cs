@@ -346,6 +346,8 @@ namespace ColorDetector.ViewModels
                     if (status == PermissionStatus.Granted)
                     {
                         IsLiveDetectionModeOn = true;
+                        if (TouchBitmap != null)
+                            TouchBitmap.Dispose();
                         TouchBitmap = new TouchManipulationBitmap(new SKBitmap(), DetectionRadius);
                         SKCanvasView.InvalidateSurface();
                     }
@@ -497,7 +499,8 @@ namespace ColorDetector.ViewModels
                             needFilter = false;
                             try
                             {
-                                NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
+                                var color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
+                                MainThread.BeginInvokeOnMainThread(() => NamedColor.Color = color);
                             }
                             catch (Exception e)
                             {
@@ -517,8 +520,9 @@ namespace ColorDetector.ViewModels
                                 SKBitmap capbitmap;
 
                                 using (SKMemoryStream s = new SKMemoryStream(cameraBuffer))
+                                using (SKBitmap decoded = SKBitmap.Decode(s))
                                 {
-                                    capbitmap = SKBitmap.Decode(s).Copy(SKColorType.Rgba8888);
+                                    capbitmap = decoded.Copy(SKColorType.Rgba8888);
                                 }
 
                                 float rSum, gSum, bSum, countColor;
@@ -570,8 +574,12 @@ namespace ColorDetector.ViewModels
                                     }
 
                                     if (countColor > 0)
-                                        NamedColor.Color = new SKColor((byte)(rSum / countColor), (byte)(gSum / countColor), (byte)(bSum / countColor)).ToFormsColor();
+                                    {
+                                        var color = new SKColor((byte)(rSum / countColor), (byte)(gSum / countColor), (byte)(bSum / countColor)).ToFormsColor();
+                                        MainThread.BeginInvokeOnMainThread(() => NamedColor.Color = color);
+                                    }
                                 }
+                                capbitmap.Dispose();
                             }
                         }
                         catch (Exception e)
@@ -580,7 +588,7 @@ namespace ColorDetector.ViewModels
                         }
                     }
                 }
-                SKCanvasView.InvalidateSurface();
+                MainThread.BeginInvokeOnMainThread(SKCanvasView.InvalidateSurface);
                 Thread.Sleep(200);
             }
         }

@@ -90,8 +90,8 @@ namespace ColorDetector.ViewModels
         void SetRandomColor()
         {
             Random r1 = new Random();
-            Random r2 = new Random();
-            Random r3 = new Random();
+            Random r2 = new Random(r1.Next());
+            Random r3 = new Random(r2.Next());
             NamedColor.Color = new SKColor((byte)r1.Next(255), (byte)r2.Next(255), (byte)r3.Next(255)).ToFormsColor();
             OnPropertyChanged("NamedColor");
         }

@@ -260,9 +260,9 @@ namespace ColorDetector.ViewModels
         {
             var ptr = bitmapToFilter.GetPixels();
             var chromaStep = 256 / ChromaChannels;
-            var cR = (float)(redMax - redMin) / (redMax0 - redMin0);
-            var cG = (float)(greenMax - greenMin) / (greenMax0 - greenMin0);
-            var cB = (float)(blueMax - blueMin) / (blueMax0 - blueMin0);
+            var cR = redMax0 == redMin0 ? 1 : (float)(redMax - redMin) / (redMax0 - redMin0);
+            var cG = greenMax0 == greenMin0 ? 1 : (float)(greenMax - greenMin) / (greenMax0 - greenMin0);
+            var cB = blueMax0 == blueMin0 ? 1 : (float)(blueMax - blueMin) / (blueMax0 - blueMin0);
 
             var subR = (int)(redMin - redMin0 * cR);
             var subG = (int)(greenMin - greenMin0 * cG);
@@ -303,7 +303,7 @@ namespace ColorDetector.ViewModels
                 }
             }
 
-            sKCanvasView.InvalidateSurface();
+            MainThread.BeginInvokeOnMainThread(sKCanvasView.InvalidateSurface);
         }
     }
 }

@@ -164,8 +164,10 @@ namespace ColorDetector.ViewModels
 
 
             BackCommand = new Command(()=> {
-                if(IsBusy==false)
-                Navigation.PopModalAsync();
+                if(IsBusy==false) {
+                    finalThread = true;
+                    Navigation.PopModalAsync();
+                }
             });
 
             if (TouchBitmap != null) {
@@ -178,8 +180,11 @@ namespace ColorDetector.ViewModels
                         if(needFilter) {
                             needFilter = false;
                             try {
-                                NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
-                                FormulaManager.CalculateValues(TouchBitmap.GetSelectedPixelColor());
+                                var color = TouchBitmap.GetSelectedPixelColor();
+                                Device.BeginInvokeOnMainThread(() => {
+                                    NamedColor.Color = color.ToFormsColor();
+                                    FormulaManager.CalculateValues(color);
+                                });
                             }
                             catch (Exception e) {
                                 System.Console.WriteLine(e);

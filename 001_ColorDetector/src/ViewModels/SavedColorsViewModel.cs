@@ -51,7 +51,7 @@ namespace ColorDetector.ViewModels
 
                 modifyTask = new CancellationTokenSource();
                 CancellationToken token = modifyTask.Token;
-                Task.Run(()=> {
+                Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = true;
                     ShowView = true;
@@ -60,7 +60,7 @@ namespace ColorDetector.ViewModels
                             ColorsList.Add(x);
                         }
                     });
-                }, token);
+                });
             });
         }
 
@@ -81,7 +81,7 @@ namespace ColorDetector.ViewModels
 
                 modifyTask = new CancellationTokenSource();
                 CancellationToken token = modifyTask.Token;
-                Task.Run(()=> {
+                Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = false;
                     ShowView = true;
@@ -90,7 +90,7 @@ namespace ColorDetector.ViewModels
                             ColorsList.Add(new NamedColor(x));
                         }
                     });
-                }, token);
+                });
             });
         }
 
@@ -111,7 +111,7 @@ namespace ColorDetector.ViewModels
 
                 modifyTask = new CancellationTokenSource();
                 CancellationToken token = modifyTask.Token;
-                Task.Run(()=> {
+                Device.BeginInvokeOnMainThread(()=> {
                     
                     ColorsList.Clear();
                     ShowView = true;
@@ -122,7 +122,7 @@ namespace ColorDetector.ViewModels
                             ColorsList.Add(new NamedColor(x));
                         }
                     });
-                }, token);
+                });
             });
         }
 
@@ -143,7 +143,7 @@ namespace ColorDetector.ViewModels
 
                 modifyTask = new CancellationTokenSource();
                 CancellationToken token = modifyTask.Token;
-                Task.Run(()=> {
+                Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = false;
                     ShowView = true;
@@ -153,7 +153,7 @@ namespace ColorDetector.ViewModels
                             ColorsList.Add(new NamedColor(x));
                         }
                     });
-                }, token);
+                });
             });
         }
 
@@ -174,7 +174,7 @@ namespace ColorDetector.ViewModels
 
                 modifyTask = new CancellationTokenSource();
                 CancellationToken token = modifyTask.Token;
-                Task.Run(()=> {
+                Device.BeginInvokeOnMainThread(()=> {
                 
                     ColorsList.Clear();
                     IsMySavedColors = false;
@@ -184,7 +184,7 @@ namespace ColorDetector.ViewModels
                             ColorsList.Add(new NamedColor(x));
                         }
                     });
-                }, token);
+                });
 
             });
         }

@@ -130,6 +130,8 @@ namespace ColorDetector.ViewModels
                         canvas.DrawRect(OffsetWidth + i * BoxWidth, OffsetHeight + j * BoxHeight, BoxWidth, BoxHeight, paintStroke);
 
                         canvas.DrawRect(OffsetWidth + i * BoxWidth, OffsetHeight + j * BoxHeight, BoxWidth, BoxHeight, paintselected);
+                        paintStroke.Dispose();
+                        paintselected.Dispose();
                     }
 
 		}
@@ -254,6 +256,7 @@ namespace ColorDetector.ViewModels
                     scale=1000 / rowValue;
                 SKBitmap scaledBitmap = new SKBitmap(new SKImageInfo((int)(columnValue * scale), (int)(RowValue * scale)));
                 orginalBitmap.ScalePixels(scaledBitmap, SKFilterQuality.None);
+                orginalBitmap.Dispose();
                 return scaledBitmap;
             }
         }

@@ -23,6 +23,12 @@ namespace ColorDetector.Views
             base.OnAppearing();
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            filterLabViewModel.CancelCommand.Execute(null);
+            return true;
+        }
+
 
     }
 }

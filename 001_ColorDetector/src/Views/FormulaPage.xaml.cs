@@ -21,5 +21,11 @@ namespace ColorDetector.Views
             base.OnAppearing();
             viewModel.RefreshCanExecute();
         }
+
+        protected override bool OnBackButtonPressed()
+        {
+            viewModel.BackCommand.Execute(null);
+            return true;
+        }
     }
 }
