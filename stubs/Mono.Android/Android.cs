@@ -1,4 +1,4 @@
-// Stand-in for the Android types (Mono.Android) that 002_ColorDetectorDroid calls. No Android exists
+// Stand-in for the Android types (Mono.Android) that ColorDetector.Droid calls. No Android exists
 // on this machine: an activity is a plain object that the host creates, the display has the size the
 // host gives it, and the wallpaper is written as a PNG file into a folder on this machine.
 using System;
