@@ -72,10 +72,9 @@ namespace ColorDetector.Models
         public SKPoint SelectedPixel;
 
         /// <summary>
-        /// Sampling radius in canvas pixels; the constructor overwrites this default with
-        /// detectionRadius.
+        /// Sampling radius in canvas pixels; the constructor overwrites this default.
         /// </summary>
-        public int wArea = 50;
+        public int detectionRadius = 50;
 
         /// <summary>
         /// initialScaleX and initialScaleY set the 60% zoom-out floor in Manipulate.
@@ -99,7 +98,7 @@ namespace ColorDetector.Models
             // The backup is a separate bitmap, so edits or replacement of SKBitmap leave it intact
             // for ResetBackup.
             this.SKBitmapBackup = sKBitmap.Copy();
-            wArea = detectionRadius;
+            this.detectionRadius = detectionRadius;
 
             this.Matrix = SKMatrix.CreateIdentity();
             this.TouchManager = new TouchManipulationManager();
@@ -110,13 +109,11 @@ namespace ColorDetector.Models
         public SKMatrix Matrix { set; get; }
 
         /// <summary>
-        /// Rings are drawn only when isScooped is set; with wArea 50 they have radii 50, 54 and 62,
+        /// Rings are drawn only when isScooped is set; with detectionRadius 50 they have radii 50, 54 and 62,
         /// and the outer ring is 8 px wide in the sampled colour.
         /// </summary>
         public void Paint(SKPaintSurfaceEventArgs args, SKColor color, bool isScooped = false)
         {
-            bool drawCircle = true;
-
             SKImageInfo info = args.Info;
             SKCanvas canvas = args.Surface.Canvas;
 
@@ -134,21 +131,21 @@ namespace ColorDetector.Models
             // Save and Restore confine Matrix to the bitmap draw, so the rings stay at
             // SelectedPixel in screen space whatever the zoom.
             canvas.Save();
-            SKMatrix abc = this.Matrix;
-            canvas.Concat(ref abc);
+            SKMatrix matrix = this.Matrix;
+            canvas.Concat(ref matrix);
             if (!sKBitmap.IsEmpty)
                 canvas.DrawBitmap(sKBitmap, 0, 0);
             canvas.Restore();
-            if (drawCircle & isScooped)
+            if (isScooped)
             {
-                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, wArea,
+                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, detectionRadius,
                                               new SKPaint
                                               {
                                                   Style = SKPaintStyle.Stroke,
                                                   Color = SKColors.Red,
                                                   StrokeWidth = 2
                                               });
-                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, wArea + 4,
+                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, detectionRadius + 4,
                                               new SKPaint
                                               {
                                                   Style = SKPaintStyle.Stroke,
@@ -156,7 +153,7 @@ namespace ColorDetector.Models
                                                   StrokeWidth = 2
                                               });
 
-                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, wArea + 12,
+                canvas.DrawCircle(SelectedPixel.X, SelectedPixel.Y, detectionRadius + 12,
                                               new SKPaint
                                               {
                                                   Style = SKPaintStyle.Stroke,
@@ -219,8 +216,6 @@ namespace ColorDetector.Models
                 case TouchActionType.Exited:
                     break;
             }
-
-            return;
         }
         /// <summary>
         /// Builds the step from the fingers that are down: one finger gives a translation, and two
@@ -248,14 +243,12 @@ namespace ColorDetector.Models
                 int indexCorrection = infos[0].NewPoint == infos[0].PreviousPoint ? 0 : 1;
                 // The finger whose point did not change is the pivot and the other is the moving
                 // one; if infos[0] is unchanged, indexCorrection is 0 and infos[1] moves.
-                SKPoint pivotPoint = infos[0 + indexCorrection].NewPoint;
-                SKPoint prevPoint = infos[0 + indexCorrection].PreviousPoint;
+                SKPoint pivotPoint = infos[indexCorrection].NewPoint;
+                SKPoint prevPivotPoint = infos[indexCorrection].PreviousPoint;
                 SKPoint newPoint = infos[1 - indexCorrection].NewPoint;
-                SKPoint prevPivotPoint = infos[1- indexCorrection].PreviousPoint;
+                SKPoint prevPoint = infos[1 - indexCorrection].PreviousPoint;
 
-
-
-                touchMatrix = TouchManager.TwoFingerManipulate(prevPivotPoint, newPoint, pivotPoint, prevPoint);
+                touchMatrix = TouchManager.TwoFingerManipulate(prevPoint, newPoint, pivotPoint, prevPivotPoint);
             }
             // Update accumulated translation and scale values
             SKMatrix matrix = this.Matrix;
@@ -281,15 +274,15 @@ namespace ColorDetector.Models
                 int selectedColorR = 0;
                 int selectedColorG = 0;
                 int selectedColorB = 0;
-                float sample_count = 0f;
+                float sampleCount = 0f;
 
-                float selectedPixelMinX = SelectedPixel.X - wArea + 1;
-                float selectedPixelMinY = SelectedPixel.Y - wArea + 1;
-                float selectedPixelMaxX = SelectedPixel.X + wArea - 1;
-                float selectedPixelMaxY = SelectedPixel.Y + wArea - 1;
+                float selectedPixelMinX = SelectedPixel.X - detectionRadius + 1;
+                float selectedPixelMinY = SelectedPixel.Y - detectionRadius + 1;
+                float selectedPixelMaxX = SelectedPixel.X + detectionRadius - 1;
+                float selectedPixelMaxY = SelectedPixel.Y + detectionRadius - 1;
 
                 // Each bound is moved into bitmap space by removing the translation and dividing
-                // by a scale; with SelectedPixel (200,300), wArea 50, no translation and scale 2,
+                // by a scale; with SelectedPixel (200,300), detectionRadius 50, no translation and scale 2,
                 // x runs from 75 to 124.
                 int minX = (int)((-Matrix.TransX + selectedPixelMinX) / Matrix.ScaleX);
                 int minY = (int)((-Matrix.TransY + selectedPixelMinY) / Matrix.ScaleX);
@@ -301,7 +294,7 @@ namespace ColorDetector.Models
                 int yCenter = (int)((maxY + minY) * 0.5);
                 // The radius is converted to bitmap pixels and compared squared, so (50/2)² = 625
                 // in the example.
-                double sqrRadius = Math.Pow(wArea / Matrix.ScaleX, 2);
+                double sqrRadius = Math.Pow(detectionRadius / Matrix.ScaleX, 2);
 
                 // The pointer walk assumes 4 bytes per pixel and rows exactly 4 × Width bytes
                 // long.
@@ -331,7 +324,7 @@ namespace ColorDetector.Models
                                 selectedColorG += *p++;
                                 selectedColorB += *p++;
                                 p++;
-                                sample_count++;                               
+                                sampleCount++;                               
                             }
                             else
                             {
@@ -345,13 +338,13 @@ namespace ColorDetector.Models
                     }
 
                     //get mid color
-                    if (sample_count > 0)
+                    if (sampleCount > 0)
                     {
                         // The quotient is truncated to a byte; samples with R 100 and 201 give 301
                         // / 2 = 150.5, so R is 150.
-                        return new SKColor((byte)(selectedColorR / sample_count),
-                                            (byte)(selectedColorG / sample_count),
-                                            (byte)(selectedColorB / sample_count));
+                        return new SKColor((byte)(selectedColorR / sampleCount),
+                                            (byte)(selectedColorG / sampleCount),
+                                            (byte)(selectedColorB / sampleCount));
                     }
                 }
                 

@@ -20,10 +20,7 @@ namespace ColorDetector.Models
             // Single-finger drag
             SKMatrix touchMatrix = SKMatrix.CreateIdentity();
 
-            SKPoint adjustedPrevPoint = prevPoint;
-            SKPoint adjustedNewPoint = newPoint;
-
-            SKPoint point = adjustedNewPoint - adjustedPrevPoint;
+            SKPoint point = newPoint - prevPoint;
             touchMatrix = touchMatrix.PostConcat(SKMatrix.CreateTranslation(point.X, point.Y));
 
             return touchMatrix;
@@ -31,7 +28,7 @@ namespace ColorDetector.Models
 
         public SKMatrix TwoFingerManipulate(SKPoint prevPoint, SKPoint newPoint, SKPoint pivotPoint, SKPoint prevPivotPoint)
         {
-                SKMatrix touchMatrix = SKMatrix.CreateIdentity();
+            SKMatrix touchMatrix = SKMatrix.CreateIdentity();
 
             // Copy two points into array
             SKPoint[] points = new SKPoint[2] { prevPoint, newPoint };
@@ -49,8 +46,7 @@ namespace ColorDetector.Models
             // A zero previous offset makes scale infinite or NaN (0/0); the scale step is then
             // skipped and only the translation applies. For example, pivot (0,0), prev (100,0) and
             // new (150,0) give 1.5.
-            if (!float.IsNaN(scale) && !float.IsInfinity(scale) &&
-                !float.IsNaN(scale) && !float.IsInfinity(scale))
+            if (!float.IsNaN(scale) && !float.IsInfinity(scale))
             {
                 SKMatrix scaleMatrix = SKMatrix.CreateScale(scale, scale, 0.5f * (prevPoint.X + prevPivotPoint.X),
                                                                                     0.5f * (prevPoint.Y + prevPivotPoint.Y));

@@ -63,7 +63,7 @@ namespace ColorDetector.ViewModels
 
                 if (TouchBitmap != null)
                 {
-                    TouchBitmap.wArea = DetectionRadius;
+                    TouchBitmap.detectionRadius = DetectionRadius;
                 }
                 needFilter = true;
                 SKCanvasView.InvalidateSurface();
@@ -515,7 +515,7 @@ namespace ColorDetector.ViewModels
                         {
                             if (cameraBuffer != null && cameraBuffer.Length > 0)
                             {
-                                int WindowSize = TouchBitmap.wArea;
+                                int WindowSize = TouchBitmap.detectionRadius;
 
                                 SKBitmap capbitmap;
 

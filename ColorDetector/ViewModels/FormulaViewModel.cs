@@ -106,7 +106,7 @@ namespace ColorDetector.ViewModels
                 detectionRadius = Math.Min(detectionRadius, 100);
                 OnPropertyChanged(nameof(DetectionRadius));
                 if (TouchBitmap != null) {
-                    TouchBitmap.wArea = DetectionRadius;
+                    TouchBitmap.detectionRadius = DetectionRadius;
                 }
                 needFilter = true;
                 SKCanvasView.InvalidateSurface();
@@ -138,7 +138,7 @@ namespace ColorDetector.ViewModels
             PlusDetectionRadiusCommand = new Command(() => {
                 DetectionRadius+=1;
                 if (TouchBitmap != null) {
-                    TouchBitmap.wArea = DetectionRadius;
+                    TouchBitmap.detectionRadius = DetectionRadius;
                     NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
                     SKCanvasView.InvalidateSurface();
                 }
@@ -147,7 +147,7 @@ namespace ColorDetector.ViewModels
             MinusDetectionRadiusCommand = new Command(() => {
                 DetectionRadius-=1;
                 if (TouchBitmap != null) {
-                    TouchBitmap.wArea = DetectionRadius;
+                    TouchBitmap.detectionRadius = DetectionRadius;
                     NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
                     SKCanvasView.InvalidateSurface();
                 }
@@ -171,7 +171,7 @@ namespace ColorDetector.ViewModels
             });
 
             if (TouchBitmap != null) {
-                TouchBitmap.wArea = DetectionRadius;
+                TouchBitmap.detectionRadius = DetectionRadius;
             }
 
             Task.Run(()=> {

@@ -27,7 +27,7 @@ namespace ColorDetector.Views
             }
             if (viewModel.TouchBitmap != null)
             {
-                viewModel.TouchBitmap.wArea = viewModel.DetectionRadius;
+                viewModel.TouchBitmap.detectionRadius = viewModel.DetectionRadius;
             }
 
             viewModel.CheckIfPremium();
