@@ -187,7 +187,7 @@ namespace ColorDetector.ViewModels
             else if (action == WallpaperMsg)
             {
                 Session.Instance.firebaseAnalyticsService?.LogEvent("moreSetWalpaper");
-                await SetWalpaperAsync();
+                await SetWallpaperAsync();
             }
         }
 
@@ -268,7 +268,7 @@ namespace ColorDetector.ViewModels
             IsBusy = false;
         }
 
-        async Task SetWalpaperAsync()
+        async Task SetWallpaperAsync()
         {
             if (IsBusy)
                 return;
@@ -478,7 +478,7 @@ namespace ColorDetector.ViewModels
                     TouchBitmap.Matrix = m;
 
                     SKPoint center = new SKPoint((float)(SKCanvasView.CanvasSize.Width * .5), (float)(SKCanvasView.CanvasSize.Height * .5));
-                    TouchBitmap.SelectedPixel = new SKPoint(center.X, center.Y);
+                    TouchBitmap.SelectedPixel = center;
                     NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
                 }
                 TouchBitmap.Paint(args, NamedColor.SKColor, true);

@@ -45,7 +45,7 @@ namespace ColorDetector.ViewModels
         {
             Title = "Picker";
             RandomColorCommand = new Command(() => { SetRandomColor(); });
-            SaveColorColorCommand = new Command(() => { SavedColorsDataBase(); });
+            SaveColorColorCommand = new Command(() => { SaveColor(); });
 
             if (selectedColor != null)
             {
@@ -79,7 +79,7 @@ namespace ColorDetector.ViewModels
             set => SetProperty(ref namedColor, value);
         }
 
-        void SavedColorsDataBase()
+        void SaveColor()
         {
             Session.Instance.firebaseAnalyticsService?.LogEvent("pickerSaveColor");
             SavedColorsManagement.ColorsList.Insert(0, NamedColor.Clone());

@@ -58,9 +58,9 @@ namespace ColorDetector.ViewModels
         {
             this.Navigation = Navigation;
             this.sKCanvasView = sKCanvasView;
-            this.sKCanvasView.PaintSurface += SKCanvasViewsKCanvasView_PaintSurface;
+            this.sKCanvasView.PaintSurface += OnFilteredCanvasPaintSurface;
             this.sKCanvasViewOriginal = sKCanvasViewOriginal;
-            this.sKCanvasViewOriginal.PaintSurface += SKCanvasViewsKCanvasViewOriginal_PaintSurface;
+            this.sKCanvasViewOriginal.PaintSurface += OnOriginalCanvasPaintSurface;
             ApplyCommand = new Command(async () =>
             {
                 if(!IsBusy)
@@ -133,11 +133,9 @@ namespace ColorDetector.ViewModels
             }
         }
 
-        void SKCanvasViewsKCanvasView_PaintSurface(object sender, SKPaintSurfaceEventArgs args)
+        void OnFilteredCanvasPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            SKImageInfo info = args.Info;
-            SKSurface surface = args.Surface;
-            SKCanvas canvas = surface.Canvas;
+            SKCanvas canvas = args.Surface.Canvas;
 
             canvas.Clear();
 
@@ -153,11 +151,9 @@ namespace ColorDetector.ViewModels
             }
         }
 
-        void SKCanvasViewsKCanvasViewOriginal_PaintSurface(object sender, SKPaintSurfaceEventArgs args)
+        void OnOriginalCanvasPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            SKImageInfo info = args.Info;
-            SKSurface surface = args.Surface;
-            SKCanvas canvas = surface.Canvas;
+            SKCanvas canvas = args.Surface.Canvas;
 
             canvas.Clear();
 
@@ -175,10 +171,10 @@ namespace ColorDetector.ViewModels
 
         unsafe void CreateSkBitmap()
         {
-            double H = sKCanvasView.CanvasSize.Height;
-            var currentSkbit = Session.Instance.TouchManipulationBitmap.SKBitmapBackup;
-            sKBitmap = new SKBitmap((int)(H * currentSkbit.Width / currentSkbit.Height), (int)H, SKColorType.Rgba8888, SKAlphaType.Premul);
-            currentSkbit.ScalePixels(sKBitmap, SKFilterQuality.None);
+            double height = sKCanvasView.CanvasSize.Height;
+            var backup = Session.Instance.TouchManipulationBitmap.SKBitmapBackup;
+            sKBitmap = new SKBitmap((int)(height * backup.Width / backup.Height), (int)height, SKColorType.Rgba8888, SKAlphaType.Premul);
+            backup.ScalePixels(sKBitmap, SKFilterQuality.None);
 
             var ptr = sKBitmap.GetPixels();
             byte* firstPixel = (byte*)ptr.ToPointer();

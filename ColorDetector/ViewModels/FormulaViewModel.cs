@@ -64,7 +64,7 @@ namespace ColorDetector.ViewModels
         }
 
         /// <summary>
-        /// Zooms In the Imafge.
+        /// Zooms In the Image.
         /// </summary>
         public ICommand ZoomInCommand
         {
@@ -80,7 +80,7 @@ namespace ColorDetector.ViewModels
         }
 
         /// <summary>
-        /// Backs to the Camera COntroller.
+        /// Backs to the Camera Controller.
         /// </summary>
         public ICommand BackCommand
         {
@@ -212,19 +212,16 @@ namespace ColorDetector.ViewModels
         /// <summary>
         /// Zooms the image.
         /// </summary>
-        /// <param name="n">zoom point relation.</param>
-        void Zoom(float n) {
-            float Zf = n;
+        /// <param name="factor">zoom point relation.</param>
+        void Zoom(float factor) {
+            SKMatrix zoomMatrix = SKMatrix.CreateScale(factor, factor, TouchBitmap.SelectedPixel.X, TouchBitmap.SelectedPixel.Y);
 
-            SKMatrix TM0 = SKMatrix.CreateScale(Zf, Zf, TouchBitmap.SelectedPixel.X, TouchBitmap.SelectedPixel.Y);
-            
+            SKMatrix matrix = TouchBitmap.Matrix;
+            matrix = matrix.PostConcat(zoomMatrix);
 
-            SKMatrix a = TouchBitmap.Matrix;
-            a = a.PostConcat(TM0);
-
-            if (a.ScaleX>=TouchBitmap.initialScaleX*0.6 && a.ScaleY>=TouchBitmap.initialScaleY*0.6)
+            if (matrix.ScaleX>=TouchBitmap.initialScaleX*0.6 && matrix.ScaleY>=TouchBitmap.initialScaleY*0.6)
             {
-                TouchBitmap.Matrix = a;
+                TouchBitmap.Matrix = matrix;
                 SKCanvasView.InvalidateSurface();
             }
         }
@@ -249,10 +246,10 @@ namespace ColorDetector.ViewModels
             SKCanvasView.PaintSurface += OnCanvasPaintSurface; 
             CanvasGrid.Children.Add(SKCanvasView,0,0);
 
-            TouchEffect TE = new TouchEffect();
-            TE.Capture = true;
-            TE.TouchAction += OnTouchAction;
-            CanvasGrid.Effects.Add(TE);
+            TouchEffect touchEffect = new TouchEffect();
+            touchEffect.Capture = true;
+            touchEffect.TouchAction += OnTouchAction;
+            CanvasGrid.Effects.Add(touchEffect);
 
             OnPropertyChanged("CanvasGrid");
 
@@ -268,23 +265,23 @@ namespace ColorDetector.ViewModels
         {
             if(TouchBitmap != null && TouchBitmap.SKBitmap != null) {
                 Point p = args.Location;
-                SKPoint pe2d = new SKPoint((float)(SKCanvasView.CanvasSize.Width * p.X / SKCanvasView.Width),
+                SKPoint convertedTouchPoint = new SKPoint((float)(SKCanvasView.CanvasSize.Width * p.X / SKCanvasView.Width),
                     (float)(SKCanvasView.CanvasSize.Height* p.Y / SKCanvasView.Height));
 
                 switch (args.Type)
                 {
                     case TouchActionType.Pressed:
-                        if(!TouchBitmap.HitTest(pe2d))
+                        if(!TouchBitmap.HitTest(convertedTouchPoint))
                             break;
 
                         touchIds.Add(args.Id);
                     
-                        TouchBitmap.ProcessTouchEvent(args.Id, args.Type, pe2d);                    
+                        TouchBitmap.ProcessTouchEvent(args.Id, args.Type, convertedTouchPoint);                    
 
                         if (touchIds.Count==1 && args.Id==touchIds[0]) {
-                            SKPoint p0 = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
+                            SKPoint center = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
                             (float)(SKCanvasView.CanvasSize.Height* 0.5));
-                            TouchBitmap.SelectedPixel = p0;
+                            TouchBitmap.SelectedPixel = center;
                             lock(lockneedfilter) {
                                 needFilter = true;
                             }
@@ -300,12 +297,12 @@ namespace ColorDetector.ViewModels
                         if(!touchIds.Contains(args.Id))
                             break;
 
-                        TouchBitmap.ProcessTouchEvent(args.Id, args.Type, pe2d);
+                        TouchBitmap.ProcessTouchEvent(args.Id, args.Type, convertedTouchPoint);
                     
                         if(touchIds.Count==1 && args.Id==touchIds[0]) {
-                            SKPoint p1 = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
+                            SKPoint center = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
                             (float)(SKCanvasView.CanvasSize.Height* 0.5));
-                            TouchBitmap.SelectedPixel = p1;
+                            TouchBitmap.SelectedPixel = center;
                             lock(lockneedfilter) {
                                 needFilter = true;
                             }
@@ -317,7 +314,7 @@ namespace ColorDetector.ViewModels
                     case TouchActionType.Released:
                     case TouchActionType.Cancelled:
                         if(touchIds.Contains(args.Id)) {
-                            TouchBitmap.ProcessTouchEvent(args.Id, args.Type, pe2d);
+                            TouchBitmap.ProcessTouchEvent(args.Id, args.Type, convertedTouchPoint);
                             touchIds.Remove(args.Id);
                             SKCanvasView.InvalidateSurface();
                         }
@@ -356,9 +353,9 @@ namespace ColorDetector.ViewModels
                     
                     TouchBitmap.Matrix = m;
 
-                    SKPoint localPointSelectedPixel = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
+                    SKPoint center = new SKPoint((float)(SKCanvasView.CanvasSize.Width * 0.5),
                     (float)(SKCanvasView.CanvasSize.Height* 0.5));
-                    TouchBitmap.SelectedPixel = new SKPoint(localPointSelectedPixel.X, localPointSelectedPixel.Y);
+                    TouchBitmap.SelectedPixel = center;
                     NamedColor.Color = TouchBitmap.GetSelectedPixelColor().ToFormsColor();
                 }
                 TouchBitmap.Paint(args, NamedColor.SKColor, true);

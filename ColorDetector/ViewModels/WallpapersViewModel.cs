@@ -34,10 +34,10 @@ namespace ColorDetector.ViewModels
             SKCanvasView.PaintSurface += OnCanvasPaintSurface;
             CanvasGrid.Children.Add(SKCanvasView, 0, 0);
 
-            var tev = new TouchEffect();
-            tev.Capture = true;
-            tev.TouchAction += OnTouchAction;
-            CanvasGrid.Effects.Add(tev);
+            var touchEffect = new TouchEffect();
+            touchEffect.Capture = true;
+            touchEffect.TouchAction += OnTouchAction;
+            CanvasGrid.Effects.Add(touchEffect);
 
             for (int i = 0; i < 30; i++)
                 for (int j = 0; j < 30; j++)
@@ -66,21 +66,21 @@ namespace ColorDetector.ViewModels
                 BoxHeight = BoxWidth;
             }
 
-            var Location = args.Location;
-            var point = new SKPoint((float)(SKCanvasView.CanvasSize.Width * Location.X / SKCanvasView.Width),
-                                   (float)(SKCanvasView.CanvasSize.Height * Location.Y / SKCanvasView.Height));
+            var location = args.Location;
+            var point = new SKPoint((float)(SKCanvasView.CanvasSize.Width * location.X / SKCanvasView.Width),
+                                   (float)(SKCanvasView.CanvasSize.Height * location.Y / SKCanvasView.Height));
 
             switch (args.Type)
             {
                 case TouchActionType.Pressed:
                 case TouchActionType.Moved:
                     float x = (point.X- OffsetWidth) * columnValue;
-                    int BoxWidthResult = (int)(x/ (SKCanvasView.CanvasSize.Width-2 * OffsetWidth));
+                    int column = (int)(x/ (SKCanvasView.CanvasSize.Width-2 * OffsetWidth));
                     float y = (point.Y - OffsetHeight) * rowValue;
-                    int BoxHeightResult = (int)(y / (SKCanvasView.CanvasSize.Height - 2 * OffsetHeight));
-                    if (BoxWidthResult >= 0 && BoxHeightResult >= 0 && BoxWidthResult < columnValue && BoxHeightResult < rowValue)
+                    int row = (int)(y / (SKCanvasView.CanvasSize.Height - 2 * OffsetHeight));
+                    if (column >= 0 && row >= 0 && column < columnValue && row < rowValue)
                     {
-                        boxMatrix[BoxWidthResult, BoxHeightResult] = SelectedColor.SKColor;
+                        boxMatrix[column, row] = SelectedColor.SKColor;
                     }
                     SKCanvasView.InvalidateSurface();
                     break;
@@ -241,12 +241,12 @@ namespace ColorDetector.ViewModels
         {
             get
             {
-                SKBitmap orginalBitmap = new SKBitmap(new SKImageInfo(columnValue, RowValue));
+                SKBitmap originalBitmap = new SKBitmap(new SKImageInfo(columnValue, RowValue));
                 {
                     for (int i = 0; i < ColumnValue; i++)
                         for (int j = 0; j < RowValue; j++)
                         {
-                            orginalBitmap.SetPixel(i, j, boxMatrix[i, j]);
+                            originalBitmap.SetPixel(i, j, boxMatrix[i, j]);
                         }
                 }
                 float scale;
@@ -255,17 +255,17 @@ namespace ColorDetector.ViewModels
                 else
                     scale=1000 / rowValue;
                 SKBitmap scaledBitmap = new SKBitmap(new SKImageInfo((int)(columnValue * scale), (int)(RowValue * scale)));
-                orginalBitmap.ScalePixels(scaledBitmap, SKFilterQuality.None);
-                orginalBitmap.Dispose();
+                originalBitmap.ScalePixels(scaledBitmap, SKFilterQuality.None);
+                originalBitmap.Dispose();
                 return scaledBitmap;
             }
         }
 
         Color RandomColor()
         {
-            var rando = new Random();
+            var random = new Random();
 
-            return new Color(rando.NextDouble(), rando.NextDouble(), rando.NextDouble());
+            return new Color(random.NextDouble(), random.NextDouble(), random.NextDouble());
         }
     }
 }
