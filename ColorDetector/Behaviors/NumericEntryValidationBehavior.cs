@@ -16,23 +16,21 @@ namespace ColorDetector.Behaviors
         private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
             var entry = (Entry)sender;
-            var double_result = (double)0;
-            var int_result = (int)0;
-            var Valid = (bool)double.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double_result);
+            var valid = double.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
 
-            if (!Valid && args.NewTextValue != null && !int.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out int_result))
+            if (!valid && args.NewTextValue != null && !int.TryParse(args.NewTextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
             {
-                string NumbersOnly = args.NewTextValue.Length == 0 ? "" : "1234567890.";
-                string Filtered = "";
+                string numbersOnly = args.NewTextValue.Length == 0 ? "" : "1234567890.";
+                string filtered = "";
                 foreach (char c in args.NewTextValue)
                 {
-                    if (NumbersOnly.Contains(c.ToString()))
-                        Filtered = Filtered + c;
+                    if (numbersOnly.Contains(c.ToString()))
+                        filtered = filtered + c;
                 }
-                ((Entry)sender).Text = Filtered;
+                entry.Text = filtered;
             }
 
-            if (Valid)
+            if (valid)
             {
                 entry.TextColor = Color.FromRgb(31, 31, 31);
             }

@@ -122,7 +122,7 @@ namespace ColorDetector.Controls
 			int markerBorder = (int)(info.Height * 0.2);
 			for (int i = 0; i <= markers; i++)
 			{
-				string label = Math.Round((float)(256 * i / markers)).ToString("000");
+				string label = Math.Round(256 * i / markers).ToString("000");
 				
 				SKPaint paintText = new SKPaint
 				{
@@ -130,8 +130,8 @@ namespace ColorDetector.Controls
 					StrokeWidth = 2,
 					Color = Color.ToSKColor(),					
 				};
-				float width1 = paintText.MeasureText(label);
-				paintText.TextSize = 0.65f *markerBorder * paintText.TextSize / width1;
+				float labelWidth = paintText.MeasureText(label);
+				paintText.TextSize = 0.65f *markerBorder * paintText.TextSize / labelWidth;
 				SKRect bound = new SKRect();
 				paintText.MeasureText(label, ref bound);
 				float x = (i / markers) * width; 

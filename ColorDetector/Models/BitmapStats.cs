@@ -29,7 +29,7 @@ namespace ColorDetector.Models
 				ResetData();
 
 				IntPtr pixelsAddr = skBitmap.GetPixels();
-				byte* pixels = (byte*)(void*)pixelsAddr;
+				byte* pixels = (byte*)pixelsAddr.ToPointer();
 
 				for (int j = 0; j < skBitmap.Width; ++j)
 				{

@@ -72,8 +72,8 @@ namespace ColorDetector.Models
 
 		private float StringToFloat(string s)
 		{
-			float.TryParse(s, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var newStr);
-			return newStr;
+			float.TryParse(s, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var result);
+			return result;
 		}
 
 		public void CalculateValues(SKColor sKColor)

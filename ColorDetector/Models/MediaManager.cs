@@ -76,8 +76,7 @@ namespace ColorDetector.Models
                     using (MemoryStream memStream = new MemoryStream())
                     using (SKManagedWStream wstream = new SKManagedWStream(memStream))
                     {
-                        SKEncodedImageFormat format = SKEncodedImageFormat.Jpeg;
-                        sKBitmap.Encode(wstream, format, 100);
+                        sKBitmap.Encode(wstream, SKEncodedImageFormat.Jpeg, 100);
 
                         byte[] data = memStream.ToArray();
                         success = await DependencyService.Get<IPhotoLibrary>().SavePhotoAsync(data, "RGBColorDetector", "RGB" + DateTime.UtcNow.Ticks.ToString() + ".jpg", ".jpg");

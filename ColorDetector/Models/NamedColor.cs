@@ -49,17 +49,17 @@ namespace ColorDetector.Models
 
             hex = SKColor.ToString();
 
-            double newC = Color.R;
-            double newM = Color.G;
-            double newY = Color.B;
+            double red = Color.R;
+            double green = Color.G;
+            double blue = Color.B;
 
-            double newK = (1 - Math.Max(newC, Math.Max(newM, newY)));
-            newK = Math.Min(newK, 0.99);
+            double black = (1 - Math.Max(red, Math.Max(green, blue)));
+            black = Math.Min(black, 0.99);
 
-            c = (100 * (1 - newC - newK) / (1 - newK));
-            m = (100 * (1 - newM - newK) / (1 - newK));
-            y = (100 * (1 - newY - newK) / (1 - newK));
-            k = (newK * 100);
+            c = (100 * (1 - red - black) / (1 - black));
+            m = (100 * (1 - green - black) / (1 - black));
+            y = (100 * (1 - blue - black) / (1 - black));
+            k = (black * 100);
 
             int minIndex = 0;
             double minVal = double.MaxValue;

@@ -11,7 +11,7 @@ namespace ColorDetector.Models
 		const string fileName = "llista3.col";
 		public static List<NamedColor> LoadData()
 		{
-			var LocalData = new List<NamedColor>();
+			var localData = new List<NamedColor>();
 
 			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), fileName);
 			if (File.Exists(path))
@@ -23,18 +23,18 @@ namespace ColorDetector.Models
 					{
 						var val = text[i].Split(';');
 						var col = new Color(double.Parse(val[0]), double.Parse(val[1]), double.Parse(val[2])).ToSKColor();
-						LocalData.Add(new NamedColor(col));
+						localData.Add(new NamedColor(col));
 					}
 				}
 			}
-			return LocalData;
+			return localData;
 		}
 		public static void SaveData(List<NamedColor> SavedColors)
 		{
 			string newData = "";
-			foreach (NamedColor sKColor in SavedColors)
+			foreach (NamedColor color in SavedColors)
 			{
-				newData += sKColor.Color.R.ToString() + ";" + sKColor.Color.G.ToString() + ";" + sKColor.Color.B.ToString() + ":";
+				newData += color.Color.R.ToString() + ";" + color.Color.G.ToString() + ";" + color.Color.B.ToString() + ":";
 			}
 			File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), fileName), newData);
 		}

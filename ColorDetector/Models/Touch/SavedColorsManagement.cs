@@ -26,10 +26,10 @@ namespace ColorDetector.Models.Touch
         /// </summary>
         public SavedColorsManagement()
         {
-            InitializeListAsync();
+            InitializeList();
         }
 
-        private void InitializeListAsync()
+        private void InitializeList()
         {
             // Runs synchronously and replaces ColorsList with whatever LoadData returns.
             ColorsList = SavedColorsDataBase.LoadData();
