@@ -10,9 +10,9 @@ namespace ColorDetector.Droid.Admob
     {
         Android.Gms.Ads.AdView adView;
         Context context;
-        public AdBanner_Droid(Context _context) : base(_context)
+        public AdBanner_Droid(Context context) : base(context)
         {
-            context = _context;
+            this.context = context;
         }
 
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.View> e)

@@ -17,7 +17,7 @@ namespace ColorDetector.Droid.Admob
 
         private static string AD_UNIT_ID = "ca-app-pub-0000000000000000/0000000007";
         private AppOpenAd appOpenAd = null;
-        FormsAppCompatActivity myApplication;
+        FormsAppCompatActivity activity;
 
         public class CustomFullScreenContentCallback : FullScreenContentCallback
         {
@@ -47,9 +47,9 @@ namespace ColorDetector.Droid.Admob
             }
         }
 
-        public AppOpenManager(FormsAppCompatActivity myApplication)
+        public AppOpenManager(FormsAppCompatActivity activity)
         {
-            this.myApplication = myApplication;
+            this.activity = activity;
 
         }
 
@@ -62,7 +62,7 @@ namespace ColorDetector.Droid.Admob
             }
 
             AdRequest request = getAdRequest();
-            AppOpenAd.Load(myApplication, AD_UNIT_ID, request, 1, this);
+            AppOpenAd.Load(activity, AD_UNIT_ID, request, AppOpenAd.AppOpenAdOrientationPortrait, this);
         }
 
         private AdRequest getAdRequest()
@@ -89,7 +89,7 @@ namespace ColorDetector.Droid.Admob
 
                 FullScreenContentCallback fullScreenContentCallback = new CustomFullScreenContentCallback(this);
 
-                appOpenAd.Show(myApplication, fullScreenContentCallback);
+                appOpenAd.Show(activity, fullScreenContentCallback);
             }
             else
             {

@@ -79,6 +79,8 @@ namespace Android.Gms.Ads.AppOpen
 {
     public class AppOpenAd
     {
+        public const int AppOpenAdOrientationPortrait = 1;
+
         readonly string adUnitId;
 
         AppOpenAd(string adUnitId)
