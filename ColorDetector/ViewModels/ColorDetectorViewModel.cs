@@ -214,13 +214,13 @@ namespace ColorDetector.ViewModels
             Zoom(1.0526316f);
         }
 
-        void Zoom(float n)
+        void Zoom(float factor)
         {
             if (TouchBitmap != null && TouchBitmap.SKBitmap != null)
             {
-                var mtzoom = SKMatrix.CreateScale(n, n, TouchBitmap.SelectedPixel.X, TouchBitmap.SelectedPixel.Y);
+                var zoomMatrix = SKMatrix.CreateScale(factor, factor, TouchBitmap.SelectedPixel.X, TouchBitmap.SelectedPixel.Y);
                 var m = TouchBitmap.Matrix;
-                m = m.PostConcat(mtzoom);
+                m = m.PostConcat(zoomMatrix);
 
                 if (m.ScaleX >= TouchBitmap.initialScaleX * .6 && m.ScaleY >= TouchBitmap.initialScaleY * .6)
                 {

@@ -25,10 +25,10 @@ namespace ColorDetector.ViewModels
         /// <value>The back command.</value>
         public ICommand BackCommand { 
             get => new Command(()=>{
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
                 ShowView = false;
             });
@@ -43,14 +43,14 @@ namespace ColorDetector.ViewModels
 
                 Session.Instance.firebaseAnalyticsService?.LogEvent("listsSaved");
 
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
 
-                modifyTask = new CancellationTokenSource();
-                CancellationToken token = modifyTask.Token;
+                fillCancellation = new CancellationTokenSource();
+                CancellationToken token = fillCancellation.Token;
                 Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = true;
@@ -73,14 +73,14 @@ namespace ColorDetector.ViewModels
                 
                 Session.Instance.firebaseAnalyticsService?.LogEvent("listsRal");
 
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
 
-                modifyTask = new CancellationTokenSource();
-                CancellationToken token = modifyTask.Token;
+                fillCancellation = new CancellationTokenSource();
+                CancellationToken token = fillCancellation.Token;
                 Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = false;
@@ -103,14 +103,14 @@ namespace ColorDetector.ViewModels
                 
                 Session.Instance.firebaseAnalyticsService?.LogEvent("listsNamed");
 
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
 
-                modifyTask = new CancellationTokenSource();
-                CancellationToken token = modifyTask.Token;
+                fillCancellation = new CancellationTokenSource();
+                CancellationToken token = fillCancellation.Token;
                 Device.BeginInvokeOnMainThread(()=> {
                     
                     ColorsList.Clear();
@@ -135,14 +135,14 @@ namespace ColorDetector.ViewModels
 
                 Session.Instance.firebaseAnalyticsService?.LogEvent("listsHtml");
 
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
 
-                modifyTask = new CancellationTokenSource();
-                CancellationToken token = modifyTask.Token;
+                fillCancellation = new CancellationTokenSource();
+                CancellationToken token = fillCancellation.Token;
                 Device.BeginInvokeOnMainThread(()=> {
                     ColorsList.Clear();
                     IsMySavedColors = false;
@@ -166,14 +166,14 @@ namespace ColorDetector.ViewModels
 
                 Session.Instance.firebaseAnalyticsService?.LogEvent("listsFlat");
 
-                if(modifyTask != null) {
-                    modifyTask.Cancel();
-                    modifyTask.Dispose();
-                    modifyTask = null;
+                if(fillCancellation != null) {
+                    fillCancellation.Cancel();
+                    fillCancellation.Dispose();
+                    fillCancellation = null;
                 }
 
-                modifyTask = new CancellationTokenSource();
-                CancellationToken token = modifyTask.Token;
+                fillCancellation = new CancellationTokenSource();
+                CancellationToken token = fillCancellation.Token;
                 Device.BeginInvokeOnMainThread(()=> {
                 
                     ColorsList.Clear();
@@ -216,7 +216,7 @@ namespace ColorDetector.ViewModels
 
 
 
-        CancellationTokenSource modifyTask;
+        CancellationTokenSource fillCancellation;
 
         bool isMySavedColors = false;
 
