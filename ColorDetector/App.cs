@@ -17,7 +17,7 @@ namespace ColorDetector
 
             var nav = new Xamarin.Forms.NavigationPage(new AppShell());
             nav.BarBackgroundColor = Color.FromRgb(94, 100, 68);
-            nav.BarTextColor = Color.FromRgb(255, 255, 255);
+            nav.BarTextColor = Color.White;
 
             if (Device.OS == TargetPlatform.iOS)
             {

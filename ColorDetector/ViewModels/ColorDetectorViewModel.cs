@@ -13,7 +13,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Tuple = System.Tuple;
 
 namespace ColorDetector.ViewModels
 {
